@@ -12,7 +12,7 @@ using Microsoft.EntityFrameworkCore.Migrations;
 /// characters that the service accepts for a start URL.
 /// </summary>
 [DbContext(typeof(AdminDbContext))]
-[Migration("202611201551_AddBrowserSessionStartUrl")]
+[Migration("20261120155100_AddBrowserSessionStartUrl")]
 public sealed class AddBrowserSessionStartUrl : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)
