@@ -26,7 +26,10 @@ Console.WriteLine($"Created session {scratch.DisplayName}");
 await service.RenameSessionAsync(work.Id, $"Work {work.CreatedUtc:u}");
 await service.DeleteSessionAsync(scratch.Id);
 foreach (var session in await service.GetSessionsAsync())
-    Console.WriteLine($"Session {session.DisplayName}: folder {session.FolderName}, start page {session.StartUrl ?? "none"}");
+{
+    Console.WriteLine(
+        $"Session {session.DisplayName}: folder {session.FolderName}, start page {session.StartUrl ?? "none"}");
+}
 
 await service.SaveFavoriteAsync(new BrowserFavorite { Title = "Example", Url = "https://example.com/" });
 foreach (var favorite in await service.GetFavoritesAsync())

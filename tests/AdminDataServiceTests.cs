@@ -53,36 +53,55 @@ public sealed class AdminDataServiceTests : IDisposable
 
         var left = Assert.Single(await service.GetSessionsAsync());
         Assert.Equal((home.Id, "Zoo"), (left.Id, left.DisplayName));
-        Assert.Equal([home.FolderName], Directory.GetDirectories(SessionsFolder).Select(Path.GetFileName));
+        Assert.Equal([home.FolderName],
+            Directory.GetDirectories(SessionsFolder).Select(Path.GetFileName));
     }
 
     [Fact]
     public async Task Favorites_are_inserted_updated_listed_and_deleted()
     {
-        var news = new BrowserFavorite { Title = " News ", Url = "HTTP://Example.COM/news", Category = " ", SortOrder = 2 };
+        var news = new BrowserFavorite
+        {
+            Title = " News ", Url = "HTTP://Example.COM/news", Category = " ", SortOrder = 2,
+        };
         await service.SaveFavoriteAsync(news);
-        await service.SaveFavoriteAsync(new BrowserFavorite { Title = "Docs", Url = "https://docs.example.com/", Category = "Work", SortOrder = 2 });
+        await service.SaveFavoriteAsync(new BrowserFavorite
+        {
+            Title = "Docs", Url = "https://docs.example.com/", Category = "Work", SortOrder = 2,
+        });
 
         var favorites = await service.GetFavoritesAsync();
         Assert.Equal(["Docs", "News"], favorites.Select(favorite => favorite.Title));
-        Assert.Equal(("http://example.com/news", "General"), (favorites[1].Url, favorites[1].Category));
+        Assert.Equal(("http://example.com/news", "General"),
+            (favorites[1].Url, favorites[1].Category));
 
-        await service.SaveFavoriteAsync(new BrowserFavorite { Id = news.Id, Title = "Headlines", Url = "https://example.com/", Category = "Press", SortOrder = 1 });
+        await service.SaveFavoriteAsync(new BrowserFavorite
+        {
+            Id = news.Id, Title = "Headlines", Url = "https://example.com/", Category = "Press",
+            SortOrder = 1,
+        });
         favorites = await service.GetFavoritesAsync();
         Assert.Equal(["Headlines", "Docs"], favorites.Select(favorite => favorite.Title));
-        Assert.Equal((news.Id, "https://example.com/", "Press"), (favorites[0].Id, favorites[0].Url, favorites[0].Category));
+        Assert.Equal((news.Id, "https://example.com/", "Press"),
+            (favorites[0].Id, favorites[0].Url, favorites[0].Category));
 
         await service.DeleteFavoriteAsync(news.Id);
-        Assert.Equal(["Docs"], (await service.GetFavoritesAsync()).Select(favorite => favorite.Title));
+        Assert.Equal(["Docs"],
+            (await service.GetFavoritesAsync()).Select(favorite => favorite.Title));
     }
 
     [Fact]
     public async Task Analysis_history_lists_newest_first()
     {
         var now = DateTimeOffset.UtcNow;
-        await service.SaveAnalysisAsync(new AiAnalysisHistory { SourceModule = "Sessions", Title = "Old", Markdown = "# Old", CreatedUtc = now.AddHours(-1) });
-        await service.SaveAnalysisAsync(new AiAnalysisHistory { SourceModule = "Sessions", Title = "New", Markdown = "# New", CreatedUtc = now });
-        await service.SaveAnalysisAsync(new AiAnalysisHistory { SourceModule = "Sessions", Title = "Oldest", Markdown = "# Oldest", CreatedUtc = now.AddDays(-1) });
+        foreach (var (title, age) in new[] { ("Old", 1), ("New", 0), ("Oldest", 24) })
+        {
+            await service.SaveAnalysisAsync(new AiAnalysisHistory
+            {
+                SourceModule = "Sessions", Title = title, Markdown = $"# {title}",
+                CreatedUtc = now.AddHours(-age),
+            });
+        }
 
         var history = await service.GetAnalysisHistoryAsync();
         Assert.Equal(["New", "Old", "Oldest"], history.Select(report => report.Title));
@@ -93,20 +112,25 @@ public sealed class AdminDataServiceTests : IDisposable
     public async Task Invalid_sessions_are_refused_before_any_folder_is_made()
     {
         await Assert.ThrowsAsync<ArgumentException>(() => service.CreateSessionAsync("   "));
-        await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => service.CreateSessionAsync(new string('a', 121)));
-        await Assert.ThrowsAsync<ArgumentException>(() => service.CreateSessionAsync("Ftp", "ftp://example.com/"));
-        await Assert.ThrowsAsync<ArgumentException>(() => service.CreateSessionAsync("Relative", "/start"));
+        await Assert.ThrowsAsync<ArgumentOutOfRangeException>(
+            () => service.CreateSessionAsync(new string('a', 121)));
+        await Assert.ThrowsAsync<ArgumentException>(
+            () => service.CreateSessionAsync("Ftp", "ftp://example.com/"));
+        await Assert.ThrowsAsync<ArgumentException>(
+            () => service.CreateSessionAsync("Relative", "/start"));
         Assert.False(Directory.Exists(SessionsFolder));
 
         var padded = await service.CreateSessionAsync($"  {new string('a', 120)}  ");
-        await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => service.RenameSessionAsync(padded.Id, new string('b', 121)));
+        await Assert.ThrowsAsync<ArgumentOutOfRangeException>(
+            () => service.RenameSessionAsync(padded.Id, new string('b', 121)));
         Assert.Equal(120, Assert.Single(await service.GetSessionsAsync()).DisplayName.Length);
     }
 
     [Fact]
     public async Task Unknown_ids_fail_on_rename_and_are_ignored_on_delete()
     {
-        await Assert.ThrowsAsync<InvalidOperationException>(() => service.RenameSessionAsync(Guid.NewGuid(), "Gone"));
+        await Assert.ThrowsAsync<InvalidOperationException>(
+            () => service.RenameSessionAsync(Guid.NewGuid(), "Gone"));
         await service.DeleteSessionAsync(Guid.NewGuid());
         await service.DeleteFavoriteAsync(Guid.NewGuid());
     }
@@ -114,10 +138,14 @@ public sealed class AdminDataServiceTests : IDisposable
     [Fact]
     public async Task Invalid_favorites_and_reports_are_not_saved()
     {
-        await Assert.ThrowsAsync<ArgumentException>(() => service.SaveFavoriteAsync(new BrowserFavorite { Title = "Mail", Url = "mailto:someone@example.com" }));
-        await Assert.ThrowsAsync<ArgumentException>(() => service.SaveFavoriteAsync(new BrowserFavorite { Title = "Relative", Url = "news/today" }));
-        await Assert.ThrowsAsync<ArgumentException>(() => service.SaveFavoriteAsync(new BrowserFavorite { Title = " ", Url = "https://example.com/" }));
-        await Assert.ThrowsAsync<ArgumentException>(() => service.SaveAnalysisAsync(new AiAnalysisHistory { SourceModule = "Sessions", Title = "Empty", Markdown = " " }));
+        foreach (var (title, url) in new[]
+            { ("Mail", "mailto:someone@example.com"), ("Relative", "news/today"), (" ", "https://example.com/") })
+        {
+            await Assert.ThrowsAsync<ArgumentException>(
+                () => service.SaveFavoriteAsync(new BrowserFavorite { Title = title, Url = url }));
+        }
+        await Assert.ThrowsAsync<ArgumentException>(() => service.SaveAnalysisAsync(
+            new AiAnalysisHistory { SourceModule = "Sessions", Title = "Empty", Markdown = " " }));
 
         Assert.Empty(await service.GetFavoritesAsync());
         Assert.Empty(await service.GetAnalysisHistoryAsync());
@@ -127,18 +155,19 @@ public sealed class AdminDataServiceTests : IDisposable
     public async Task Migrations_keep_session_rows_when_the_start_page_column_is_added_and_dropped()
     {
         using var context = factory.CreateDbContext();
-        var migrator = context.Database;
-        migrator.Migrate("InitialCreate");
-        migrator.ExecuteSql($"INSERT INTO Sessions (Id, CreatedUtc, DisplayName) VALUES ({Guid.NewGuid()}, {0L}, {"Kept"})");
+        var database = context.Database;
+        database.Migrate("InitialCreate");
+        database.ExecuteSql(
+            $"INSERT INTO Sessions (Id, CreatedUtc, DisplayName) VALUES ({Guid.NewGuid()}, {0L}, {"Kept"})");
 
-        migrator.Migrate("AddBrowserSessionStartUrl");
+        database.Migrate("AddBrowserSessionStartUrl");
         var session = Assert.Single(await service.GetSessionsAsync());
         Assert.Equal(("Kept", null), (session.DisplayName, session.StartUrl));
 
-        migrator.Migrate("InitialCreate");
+        database.Migrate("InitialCreate");
         Assert.Equal(["Id", "CreatedUtc", "DisplayName"],
-            migrator.SqlQuery<string>($"SELECT name AS Value FROM pragma_table_info('Sessions')").ToList());
-        Assert.Equal(1, migrator.SqlQuery<int>($"SELECT COUNT(*) AS Value FROM Sessions").Single());
-        Assert.False(migrator.HasPendingModelChanges());
+            database.SqlQuery<string>($"SELECT name AS Value FROM pragma_table_info('Sessions')").ToList());
+        Assert.Equal(1, database.SqlQuery<int>($"SELECT COUNT(*) AS Value FROM Sessions").Single());
+        Assert.False(database.HasPendingModelChanges());
     }
 }
