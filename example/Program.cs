@@ -25,7 +25,8 @@ Console.WriteLine($"Created session {work.DisplayName} with start page {work.Sta
 Console.WriteLine($"Created session {scratch.DisplayName}");
 await service.RenameSessionAsync(work.Id, $"Work {work.CreatedUtc:u}");
 await service.DeleteSessionAsync(scratch.Id);
-foreach (var session in await service.GetSessionsAsync())
+var sessions = await service.GetSessionsAsync();
+foreach (var session in sessions)
 {
     Console.WriteLine(
         $"Session {session.DisplayName}: folder {session.FolderName}, start page {session.StartUrl ?? "none"}");
@@ -39,7 +40,7 @@ await service.SaveAnalysisAsync(new AiAnalysisHistory
 {
     SourceModule = "Example",
     Title = $"Sessions at {DateTimeOffset.UtcNow:u}",
-    Markdown = $"# Sessions\n{(await service.GetSessionsAsync()).Count} stored",
+    Markdown = $"# Sessions\n{sessions.Count} stored",
 });
 foreach (var report in await service.GetAnalysisHistoryAsync())
     Console.WriteLine($"Report {report.Title} from {report.SourceModule}:\n{report.Markdown}");
